@@ -45,7 +45,7 @@ namespace Cudafy
         public dim3 blockDim { get { return block.blockDim; } }
     }
 
-    public enum eGPUType { Emulator, Cuda, OpenCL }
+    public enum eGPUType { Emulator }
 
     public static class CudafyModes
     {
@@ -55,7 +55,7 @@ namespace Cudafy
 
 namespace GASS.CUDA
 {
-    public enum CUResult { Success, ErrorOutOfMemory, ErrorUnknown }
+    public enum CUResult { ErrorOutOfMemory, ErrorUnknown }
 
     public class CUDAException : Exception
     {
