@@ -31,8 +31,8 @@ namespace EldaVan.Material
         {
             MaterialNames = GetMaterialNames(document);
             VoxelSize = GuessVoxelSize(document);
-            Extent = GuessExtent(document);
-            int[][] indices = CellIndices(document);
+            int[][] indices = CellIndices(document, VoxelSize);
+            Extent = ExtentOf(indices);
             string[] materials = Positions(document).Select(p => (string)p.Element("material")).ToArray();
             Cells = indices.Select((c, i) => new Cell(c[0], c[1], c[2], Array.IndexOf(MaterialNames, materials[i]))).ToArray();
         }
@@ -52,7 +52,11 @@ namespace EldaVan.Material
         /// <summary>The largest cell index plus one on each axis</summary>
         internal static Extent GuessExtent(XContainer document)
         {
-            int[][] indices = CellIndices(document);
+            return ExtentOf(CellIndices(document, GuessVoxelSize(document)));
+        }
+
+        private static Extent ExtentOf(int[][] indices)
+        {
             return new Extent(indices.Max(c => c[0]) + 1, indices.Max(c => c[1]) + 1, indices.Max(c => c[2]) + 1);
         }
 
@@ -68,10 +72,9 @@ namespace EldaVan.Material
         }
 
         /// <summary>Each position's distance in voxels from the smallest coordinate of each axis</summary>
-        private static int[][] CellIndices(XContainer document)
+        private static int[][] CellIndices(XContainer document, float voxelSize)
         {
             float[][] coordinates = Coordinates(document);
-            float voxelSize = GuessVoxelSize(document);
             float[] origin = Enumerable.Range(0, 3).Select(axis => coordinates.Min(c => c[axis])).ToArray();
             return coordinates.Select(c => Enumerable.Range(0, 3)
                 .Select(axis => (int)Math.Round((c[axis] - origin[axis]) / voxelSize)).ToArray()).ToArray();
