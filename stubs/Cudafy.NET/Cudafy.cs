@@ -113,7 +113,7 @@ namespace Cudafy.Host
             return memory[(Array)data];
         }
 
-        public void Free(object data) { if (data is Array a) memory.Remove(a); }
+        public void Free(object data) { VerifyOnGPU(data); memory.Remove((Array)data); }
         public void FreeAll() { memory.Clear(); }
         public void Dispose() { FreeAll(); }
 

@@ -76,7 +76,7 @@ namespace EldaVan.FDTD
             set
             {
                 sources = value;
-                gpu.Free(DevSources);
+                if (DevSources != null) gpu.Free(DevSources);
                 DevSources = ToDevice(value);
             }
         }
