@@ -17,7 +17,7 @@ namespace EldaVan.Test
         ///A test for Mutate
         ///</summary>
         [TestMethod()]
-        public void SourceConstructorTestRenamedForDebugging()
+        public void MutateTest()
         {
             // Arrange
             Source[] theSource = new Source[]

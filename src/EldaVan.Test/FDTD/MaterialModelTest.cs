@@ -20,7 +20,7 @@ namespace EldaVan.Test
         public TestContext TestContext {get;set;}
 
         /// <summary>
-        ///A test for GessExtent
+        ///A test for GuessExtent
         ///</summary>
         [TestMethod()]
         [DeploymentItem("EldaVan.exe")]
