@@ -33,7 +33,7 @@ namespace EldaVan.Test
             float expected = 20e-3f;
             float actual = Toolbox.DecibelsRefSPL0ToPressure(dbIn);
             double delta = 1e-7;
-            Assert.AreEqual((double)expected, (double)actual, delta);
+            Assert.AreEqual(expected, actual, delta);
         }
         #endregion
 
@@ -49,7 +49,7 @@ namespace EldaVan.Test
             float expected = 20e-6f;
             float actual = Toolbox.DecibelsRefSPL0ToPressure(dbIn);
             double delta = 1e-12;
-            Assert.AreEqual((double)expected, (double)actual, delta);
+            Assert.AreEqual(expected, actual, delta);
         }
         /// <summary>
         /// Round trip test for random values
