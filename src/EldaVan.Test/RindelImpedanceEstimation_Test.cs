@@ -117,11 +117,11 @@ namespace EldaVan.Test
             float[] theAbsorberSoundAbsorptionCoefficientsDt =
                 new float[] { 0.00f, 0.102f, 0.24f, 0.58f, 0.66f, 0.70f };
 
-            float actualRindelImluEstimation =
+            float actualRindelImpedanceEstimation =
                     new RindelImpedanceEstimation(theAbsorberSoundAbsorptionCoefficientsDt, 413.3f)
                     .EstimateD(340);
 
-            Assert.AreEqual(0.094f, actualRindelImluEstimation, 0.005);
+            Assert.AreEqual(0.094f, actualRindelImpedanceEstimation, 0.005);
         }
 
         /// <summary>
@@ -138,9 +138,9 @@ namespace EldaVan.Test
             float speedOfSound = 340f;
             float expectedResult = float.PositiveInfinity;
 
-            float actualRindelImluEstimation = impedanceEstimator.EstimateD(speedOfSound);
+            float actualRindelImpedanceEstimation = impedanceEstimator.EstimateD(speedOfSound);
 
-            Assert.AreEqual(expectedResult, actualRindelImluEstimation);
+            Assert.AreEqual(expectedResult, actualRindelImpedanceEstimation);
         }
         #endregion
 
@@ -156,12 +156,12 @@ namespace EldaVan.Test
             float[] theAbsorberSoundAbsorptionCoefficientsDt =
                 new float[] { 0.00f, 0.50f, 0.30f, 0.10f, 0.05f, 0.05f };
 
-            float actualRindelImluEstimation =
+            float actualRindelImpedanceEstimation =
                     new RindelImpedanceEstimation(theAbsorberSoundAbsorptionCoefficientsDt, 413.3f)
                     .EstimateM();
 
             double delta = 0.02139f;
-            Assert.AreEqual(2.139f, actualRindelImluEstimation, delta);
+            Assert.AreEqual(2.139f, actualRindelImpedanceEstimation, delta);
         }
 
         /// <summary>
@@ -173,11 +173,11 @@ namespace EldaVan.Test
             float[] theAbsorberSoundAbsorptionCoefficientsDt =
                 new float[] { 0.00f, 0.102f, 0.24f, 0.58f, 0.66f, 0.70f };
 
-            float actualRindelImluEstimation =
+            float actualRindelImpedanceEstimation =
                     new RindelImpedanceEstimation(theAbsorberSoundAbsorptionCoefficientsDt, 413.3f)
                     .EstimateM();
 
-            Assert.AreEqual(0.0, actualRindelImluEstimation, 0.0);
+            Assert.AreEqual(0.0, actualRindelImpedanceEstimation, 0.0);
         }
 
         /// <summary>
@@ -189,12 +189,12 @@ namespace EldaVan.Test
             float[] theAbsorberSoundAbsorptionCoefficientsDt =
                 new float[] { 0.00f, 0.70f, 0.86f, 0.77f, 0.54f, 0.22f };
 
-            float actualRindelImluEstimation =
+            float actualRindelImpedanceEstimation =
                     new RindelImpedanceEstimation(theAbsorberSoundAbsorptionCoefficientsDt, 414.52002f)
                     .EstimateM();
 
             double delta = 0.00112f;
-            Assert.AreEqual(0.112f, actualRindelImluEstimation, delta);
+            Assert.AreEqual(0.112f, actualRindelImpedanceEstimation, delta);
         }
         #endregion
 
@@ -207,12 +207,12 @@ namespace EldaVan.Test
             float[] theAbsorberSoundAbsorptionCoefficientsDt =
                 new float[] { 0.00f, 0.70f, 0.86f, 0.77f, 0.54f, 0.22f };
 
-            float actualRindelImluEstimation =
+            float actualRindelImpedanceEstimation =
                     new RindelImpedanceEstimation(theAbsorberSoundAbsorptionCoefficientsDt, 414.52002f)
                     .EstimateD(344);
 
             double delta = 0.00372f;
-            Assert.AreEqual(0.372f, actualRindelImluEstimation, delta);
+            Assert.AreEqual(0.372f, actualRindelImpedanceEstimation, delta);
         }
 
 
@@ -232,18 +232,18 @@ namespace EldaVan.Test
                      theAbsorberSoundAbsorptionCoefficientsDt,
                      414.52002f);
 
-            float actualRindelImluEstimationRmd = impedanceEstimator.EstimatedResistanceTerm;
+            float actualRindelImpedanceEstimationRmd = impedanceEstimator.EstimatedResistanceTerm;
 
-            float actualRindelImluEstimationM = impedanceEstimator.EstimateM();
+            float actualRindelImpedanceEstimationM = impedanceEstimator.EstimateM();
 
-            float actualRindelImluEstimationd = impedanceEstimator.EstimateD(344);
+            float actualRindelImpedanceEstimationd = impedanceEstimator.EstimateD(344);
 
             RindelImpedanceEstimation.AbsorberType testAbs = RindelImpedanceEstimation.GuessAbsorberType(theAbsorberSoundAbsorptionCoefficientsDt);
 
             
-            Assert.AreEqual(176, actualRindelImluEstimationRmd,1.760);
-            Assert.AreEqual(0.140f, actualRindelImluEstimationM, (double)0.0014f);
-            Assert.AreEqual(0.115f, actualRindelImluEstimationd, (double)0.00115f);
+            Assert.AreEqual(176, actualRindelImpedanceEstimationRmd,1.760);
+            Assert.AreEqual(0.140f, actualRindelImpedanceEstimationM, (double)0.0014f);
+            Assert.AreEqual(0.115f, actualRindelImpedanceEstimationd, (double)0.00115f);
 
             Assert.AreEqual(RindelImpedanceEstimation.AbsorberType.ResonatorAbsorber, testAbs);
             

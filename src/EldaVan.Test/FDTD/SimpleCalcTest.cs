@@ -53,7 +53,7 @@ namespace EldaVan.Test
             float[, ,] pressureNextArray = new float[extent.X, extent.Y, extent.Z];
             float[, ,] pressureNext = gpu.Allocate(pressureNextArray);
             float[, ,] pressureNextStepArray = new float[extent.X, extent.Y, extent.Z];
-            float[, ,] pressureNextStep2 = gpu.Allocate(pressureNextStepArray);
+            float[, ,] pressureNextStep = gpu.Allocate(pressureNextStepArray);
             float[, ,] pressureCheckArray = new float[extent.X, extent.Y, extent.Z];
             gpu.CopyFromDevice(pressurePrevious, pressureCheckArray);
             Assert.AreEqual<float>(pressurePreviousArray[1, 1, 1], pressureCheckArray[1, 1, 1]);
@@ -87,7 +87,7 @@ namespace EldaVan.Test
             SimpleCalc target = new SimpleCalc(default(CSimulationSpace), gpu);
 
             target.ManualLaunch(new Cudafy.dim3(1, 1), new Cudafy.dim3(16, 16),
-                pressurePrevious, pressureCurrent, pressureNext, pressureNextStep2,
+                pressurePrevious, pressureCurrent, pressureNext, pressureNextStep,
                 extentKind, gridSettingStructs,
                 sourceStructs, microphoneStructs, pressureImpactMicGauge,
                 materialStructs, firMicStructs, invalidTimeArrayStructs, 0);
