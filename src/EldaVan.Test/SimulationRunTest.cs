@@ -9,7 +9,7 @@ using EldaVan.FDTD;
 namespace EldaVan.Test
 {
     /// <summary>
-    /// The jobs as the program joins them: a space run by SimpleCalc, drawn by FDTDDrawMachine, and EldaVan.exe's start.
+    /// A room as the program runs it: a space run by SimpleCalc, drawn by FDTDDrawMachine, and EldaVan.exe's start.
     /// </summary>
     [TestClass()]
     public class SimulationRunTest
